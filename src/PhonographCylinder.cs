@@ -11,14 +11,13 @@ public class PhonographCylinder : Pickup
 	{
 		// Add item as known item
 		var memory = ItemMemory.Instance;
-		var item = Item;
 		// The RPC is sent only for a newly known item, so picking up a duplicate sends nothing.
-		if (!memory.KnownItems.Contains(item))
+		if (!memory.KnownItems.Contains(Item))
 		{
-			memory.AddKnownItem(item);
+			memory.AddKnownItem(Item);
 			
 			// Reuse low volume mining event to send song addition to client (ItemMemory is only automatically synchronized on initialization, adding later by RPC)
-			MiningEvent.SendRpc(picker.GetComponent<NetworkIdentity>(), item, ItemAmount, picker.transform.position, MiningFlags.Debris);
+			MiningEvent.SendRpc(picker.GetComponent<NetworkIdentity>(), Item, ItemAmount, picker.transform.position, MiningFlags.Debris);
 		}
 		
 		// Destroy object
