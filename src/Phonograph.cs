@@ -244,7 +244,7 @@ public class Phonograph : NetworkActionBehaviour, IPersistentBehaviour<DataPhono
 		data.WriteUNorm(m_audioSource.GetNormalizedTime(), 16);
 		
 		// This method is now responsible for writing out the values
-		writer.WriteBitField(data, 3); //data should be 13 bits in total.
+		writer.WriteBitField(data, 3); //data should be 24 bits in total.
 		return true;
 	}
 
